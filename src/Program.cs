@@ -1,0 +1,20 @@
+using System;
+using System.Windows.Forms;
+
+namespace CPsrvSetup
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Both settings must be applied before any window is created.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new CPserverSetup());
+        }
+    }
+}
