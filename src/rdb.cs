@@ -129,12 +129,12 @@ namespace CPsrvSetup
                     cmd.ExecuteNonQuery();
 
                     int? value = (int?)cmd.Parameters["@retValue"].Value;
-                    // Only return codes 9 and 10 count as success here; null or any other code
-                    // adds the failure message, but the method still returns true, so callers must
-                    // check MessageList as well as the result.
+                    // Only return codes 9 and 10 count as success; null or any other code adds
+                    // the failure message and gives false.
                     if (value == null || (value != 9 && value != 10))
                     {
                         MessageList.Add(MsgStrings.FailedAddAdminUsertoRDB);
+                        retVal = false;
                     }
                 }
                 catch (SqlException ee)
@@ -173,18 +173,21 @@ namespace CPsrvSetup
 
                     int? value = (int?)cmd.Parameters["@retValue"].Value;
                     // Return codes 5 and 2 each add their own message, and null adds the general
-                    // one, yet none of these cases sets retVal to false; only a SqlException does.
+                    // one; each of these cases gives false.
                     if (value == null)
                     {
                         MessageList.Add(string.Format(MsgStrings.FailedCreateASreader, databaseName, userLogin));
+                        retVal = false;
                     }
                     else if (value == 5)
                     {
                         MessageList.Add(string.Format(MsgStrings.FailedCreateASreaderLogin, databaseName, userLogin));
+                        retVal = false;
                     }
                     else if (value == 2)
                     {
                         MessageList.Add(string.Format(MsgStrings.FailedCreateASreaderUser, databaseName, userLogin));
+                        retVal = false;
                     }
                 }
                 catch (SqlException ee)

@@ -6,47 +6,7 @@ namespace CPsrvSetup.Messages {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class MsgStrings {
-        
-        private static global::System.Resources.ResourceManager resourceMan;
-        
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal MsgStrings() {
-        }
-        
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
-            get {
-                if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("CPsrvSetup.Messages.MsgStrings", typeof(MsgStrings).Assembly);
-                    resourceMan = temp;
-                }
-                return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
+    internal partial class MsgStrings {
         /// <summary>
         ///   Looks up a localized string similar to AMO Error while connecting to AS Server\nError:\n.
         /// </summary>
@@ -129,42 +89,6 @@ namespace CPsrvSetup.Messages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Connection to SQL Server Successfull. The task has started!.
-        /// </summary>
-        internal static string ConnectionSuccess {
-            get {
-                return ResourceManager.GetString("ConnectionSuccess", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Windows Domain is Empty.
-        /// </summary>
-        internal static string DomainIsEmpty {
-            get {
-                return ResourceManager.GetString("DomainIsEmpty", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to The new Analysis Server database name is empty. No new database will be created.
-        /// </summary>
-        internal static string EmptyASname {
-            get {
-                return ResourceManager.GetString("EmptyASname", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Reference database name can&apos;t be empty.
-        /// </summary>
-        internal static string EmptyDBname {
-            get {
-                return ResourceManager.GetString("EmptyDBname", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to FAILED TO ADD USER TO RDB.
         /// </summary>
         internal static string FailedAddAdminUsertoRDB {
@@ -197,51 +121,6 @@ namespace CPsrvSetup.Messages {
         internal static string FailedCreateASreaderUser {
             get {
                 return ResourceManager.GetString("FailedCreateASreaderUser", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to FAILED ТО FIND MSSQLServerOLAPService.
-        /// </summary>
-        internal static string FailedToFindASserviceAccount {
-            get {
-                return ResourceManager.GetString("FailedToFindASserviceAccount", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to ---- Process finished successfully!. 
-        /// </summary>
-        internal static string ProcFinishedSuccessfully {
-            get {
-                return ResourceManager.GetString("ProcFinishedSuccessfully", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to ---- Process finished with warnings! See task log for details!.
-        /// </summary>
-        internal static string ProcFinishedWithWarnings {
-            get {
-                return ResourceManager.GetString("ProcFinishedWithWarnings", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to ---- Process started ....
-        /// </summary>
-        internal static string ProcStart {
-            get {
-                return ResourceManager.GetString("ProcStart", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to CPsrvSetup database function.
-        /// </summary>
-        internal static string RDB_msgHeader {
-            get {
-                return ResourceManager.GetString("RDB_msgHeader", resourceCulture);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace CPsrvSetup.Messages {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class MsgStrings {
+    internal partial class MsgStrings {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
