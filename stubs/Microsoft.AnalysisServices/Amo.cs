@@ -100,7 +100,7 @@ namespace Microsoft.AnalysisServices
 
         public DatabasePermissionCollection DatabasePermissions { get; }
 
-        public Database()
+        internal Database()
         {
             Roles = new RoleCollection(this);
             DatabasePermissions = new DatabasePermissionCollection(this);
