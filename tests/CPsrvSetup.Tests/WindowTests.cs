@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,7 +17,8 @@ namespace CPsrvSetup.Tests
                 Assert.Equal("CPserver", Find<TextBox>(form, "tb_RDBname").Text);
                 Assert.Equal("CPserver", Find<TextBox>(form, "tb_ASname").Text);
                 form.Show();
-                Assert.EndsWith(", Version: " + Application.ProductVersion, form.Text);
+                string version = typeof(CPserverSetup).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion;
+                Assert.EndsWith(", Version: " + version, form.Text);
                 form.Close();
             }
         }
