@@ -1,6 +1,7 @@
 using Microsoft.SqlServer.Dac;
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -67,15 +68,18 @@ namespace CPsrvSetup
                                         ssas.SaveRolesAndUsers(ASdbName);
                                         if (ssas.CreateASdb(srcCPdb_path, ASdbName))
                                         {
-                                            ssas.RestoreRolesAndUsers(ASdbName);
+                                            bool rolesRestored = ssas.RestoreRolesAndUsers(ASdbName);
+                                            if (!rolesRestored)
+                                                foreach (string msgElem in ssas.MessageList)
+                                                    TB_Info.Text += msgElem + "\r\n";
                                             // The service account lookup uses the OLAP server
-                                            // name. An empty result, or a failed reader grant,
-                                            // ends with warnings while the deployed databases stay
-                                            // in place.
+                                            // name. An empty result, a failed reader grant or a
+                                            // role that was not restored ends with warnings while
+                                            // the deployed databases stay in place.
                                             string ASserviceAccount = ssas.GetASserviceAccount(tb_AServer.Text);
                                             if (!string.IsNullOrEmpty(ASserviceAccount))
                                             {
-                                                if (rdb.AddOLAPdbReaderToRDB(ASserviceAccount))
+                                                if (rdb.AddOLAPdbReaderToRDB(ASserviceAccount) && rolesRestored)
                                                     TB_Info.Text += MsgStrings.ProcFinishedSuccessfully;
                                                 else TB_Info.Text += MsgStrings.ProcFinishedWithWarnings;
 
@@ -160,8 +164,8 @@ namespace CPsrvSetup
         {
             if (cb_UseCurrentUser.Checked)
             {
-                conString = $@"Data Source={tb_RDBserver.Text};Integrated Security=SSPI";
-                conStringAS = $@"Data Source={tb_AServer.Text};Integrated Security=SSPI";
+                conString = new DbConnectionStringBuilder { { "Data Source", tb_RDBserver.Text }, { "Integrated Security", "SSPI" } }.ConnectionString;
+                conStringAS = new DbConnectionStringBuilder { { "Data Source", tb_AServer.Text }, { "Integrated Security", "SSPI" } }.ConnectionString;
             }
             else
             {
@@ -170,8 +174,8 @@ namespace CPsrvSetup
                     MessageBox.Show(MsgStrings.DomainIsEmpty, MsgStrings.RDB_msgHeader);
                     return false;
                 }
-                conString = $@"Data Source={tb_RDBserver.Text};Integrated Security=SSPI;User ID={tb_Domain.Text}\{tb_Login.Text};Password={tb_Pwd.Text}";
-                conStringAS = $@"Data Source={tb_AServer.Text};Integrated Security=SSPI;User ID={tb_Domain.Text}\{tb_Login.Text};Password={tb_Pwd.Text}";
+                conString = new DbConnectionStringBuilder { { "Data Source", tb_RDBserver.Text }, { "Integrated Security", "SSPI" }, { "User ID", $@"{tb_Domain.Text}\{tb_Login.Text}" }, { "Password", tb_Pwd.Text } }.ConnectionString;
+                conStringAS = new DbConnectionStringBuilder { { "Data Source", tb_AServer.Text }, { "Integrated Security", "SSPI" }, { "User ID", $@"{tb_Domain.Text}\{tb_Login.Text}" }, { "Password", tb_Pwd.Text } }.ConnectionString;
             }
             return true;
         }

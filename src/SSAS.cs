@@ -71,19 +71,7 @@ namespace CPsrvSetup
                 try
                 {
                     string script;
-                    // Names are compared case-insensitively. Only the first match is dropped
-                    // before the create script runs, so that script can never collide with an
-                    // existing database.
-                    foreach (Database db in serverSSAS.Databases)
-                    {
-                        if (db.Name.ToLower() == ASdbName.ToLower())
-                        {
-                            db.Drop();
-                            break;
-                        }
-                    }
-                    ZipFile zip = ZipFile.Read(ASdbZipFile);
-
+                    using (ZipFile zip = ZipFile.Read(ASdbZipFile))
                     using (MemoryStream memstream = new MemoryStream())
                     {
                         // Only the first entry of the archive is read. An empty archive makes
@@ -98,6 +86,17 @@ namespace CPsrvSetup
                     }
                     if (ChangeDBnameAndConnStr(ref script, ASdbName))
                     {
+                        // Names are compared case-insensitively. Only the first match is dropped,
+                        // after the script has been read and checked and before it runs, so that
+                        // script can never collide with an existing database.
+                        foreach (Database db in serverSSAS.Databases)
+                        {
+                            if (db.Name.ToLower() == ASdbName.ToLower())
+                            {
+                                db.Drop();
+                                break;
+                            }
+                        }
                         Microsoft.AnalysisServices.XmlaResultCollection result = serverSSAS.Execute(script);
                         // Success needs a non-null result with no errors. Any error messages are
                         // added to MessageList one by one.
@@ -242,11 +241,12 @@ namespace CPsrvSetup
         }
 
         /// <summary>
-        /// Does nothing unless SaveRolesAndUsers ran first. Any exception is swallowed, so roles
-        /// after the failing one are not restored.
+        /// Does nothing unless SaveRolesAndUsers ran first. A failure is added to MessageList and
+        /// gives false; the roles after a role that fails are still restored.
         /// </summary>
-        public void RestoreRolesAndUsers(string ASdbName)
+        public bool RestoreRolesAndUsers(string ASdbName)
         {
+            bool res = true;
             try
             {
                 if (users != null && !string.IsNullOrEmpty(ASdbName))
@@ -267,29 +267,39 @@ namespace CPsrvSetup
                     {
                         foreach (Role u in users)
                         {
-                            // The original ID is reused so the saved permission, which refers to
-                            // the role by ID, matches the new role.
-                            Role newUser = db.Roles.Add(u.Name, u.ID);
-                            foreach (RoleMember m in rolesMemb[u])
+                            try
                             {
-                                newUser.Members.Add(m);
+                                // The original ID is reused so the saved permission, which refers to
+                                // the role by ID, matches the new role.
+                                Role newUser = db.Roles.Add(u.Name, u.ID);
+                                foreach (RoleMember m in rolesMemb[u])
+                                {
+                                    newUser.Members.Add(m);
+                                }
+                                // The role is sent to the server before its permission, so the
+                                // permission refers to a role that already exists there.
+                                newUser.Update();
+                                if (rolesPerm[u] is object)
+                                {
+                                    int p = db.DatabasePermissions.Add(rolesPerm[u]);
+                                    db.DatabasePermissions[p].Update();
+                                }
                             }
-                            // The role is sent to the server before its permission, so the
-                            // permission refers to a role that already exists there.
-                            newUser.Update();
-                            if (rolesPerm[u] is object)
+                            catch (Exception ex)
                             {
-                                int p = db.DatabasePermissions.Add(rolesPerm[u]);
-                                db.DatabasePermissions[p].Update();
+                                MessageList.Add($"Failed to restore role {u.Name}: {ex.Message}");
+                                res = false;
                             }
-
                         }
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageList.Add($"Failed to restore roles: {ex.Message}");
+                res = false;
             }
+            return res;
         }
 
         public string GetASserviceAccount(string ASserver)

@@ -137,6 +137,8 @@ namespace Microsoft.AnalysisServices
 
         public Role Add(string name, string id)
         {
+            if (Items.Any(r => r.ID == id))
+                throw new ArgumentException($"A role with the ID '{id}' already exists.");
             var role = new Role { Name = name, ID = id, Parent = parent };
             Items.Add(role);
             return role;

@@ -72,14 +72,15 @@ namespace CPsrvSetup.Tests
         }
 
         [Fact]
-        public void CreateASdbRefusesAScriptWithoutOneConnectionString()
+        public void CreateASdbRefusesAScriptWithoutOneConnectionStringAndKeepsTheOldDatabase()
         {
+            Assert.True(Connect("as-wrong-format").CreateASdb(ShippedZip, "Sales"));
             var ssas = Connect("as-wrong-format");
 
             Assert.False(ssas.CreateASdb(ZipOf(Script.Replace("<ConnectionString>x</ConnectionString>", "")), "Sales"));
 
             Assert.Contains("AS database script has wrong format.", ssas.MessageList);
-            Assert.Empty(Databases("as-wrong-format"));
+            Assert.Equal("Sales", Assert.Single(Databases("as-wrong-format")).ID);
         }
 
         [Fact]
@@ -102,6 +103,27 @@ namespace CPsrvSetup.Tests
             Assert.Equal(("Readers", "Role 1"), (restored.Name, restored.ID));
             Assert.Equal(@"DOM\ann", Assert.Single(restored.Members).Name);
             Assert.Equal("Role 1", Assert.Single(db.DatabasePermissions).RoleID);
+        }
+
+        [Fact]
+        public void ARoleThatCannotBeRestoredIsReportedAndTheNextOnesAreRestored()
+        {
+            Assert.True(Connect("as-role-fails").CreateASdb(ShippedZip, "Sales"));
+            Database old = Assert.Single(Databases("as-role-fails"));
+            old.Roles.Add("Readers", "Role 1").Update();
+            Role writers = old.Roles.Add("Writers", "Role 2");
+            writers.Members.Add(new RoleMember(@"DOM\bob"));
+            writers.Update();
+
+            var ssas = Connect("as-role-fails");
+            ssas.SaveRolesAndUsers("Sales");
+            string withRole1 = Script.Replace("</DataSources>", "</DataSources><Roles><Role><ID>Role 1</ID><Name>Readers</Name></Role></Roles>");
+            Assert.True(ssas.CreateASdb(ZipOf(withRole1), "Sales"));
+
+            Assert.False(ssas.RestoreRolesAndUsers("Sales"));
+            Assert.Contains(ssas.MessageList, m => m.StartsWith("Failed to restore role Readers"));
+            Role restored = Databases("as-role-fails")[0].Roles.Single(r => r.ID == "Role 2");
+            Assert.Equal(@"DOM\bob", Assert.Single(restored.Members).Name);
         }
     }
 }
