@@ -22,7 +22,7 @@ namespace CPsrvSetup
         private readonly string rdbConStr;
         private readonly string rdbName;
         public List<string> MessageList { get; set; }
-        private List<Role> users;
+        private List<Role> roles;
         private Dictionary<Role, DatabasePermission> rolesPerm;
         private Dictionary<Role, List<RoleMember>> rolesMemb;
         private DatabasePermissionCollection perm;
@@ -31,11 +31,11 @@ namespace CPsrvSetup
        /// Connects right away. If the connection fails, serverSSAS stays null and the public
        /// methods skip their work.
        /// </summary>
-       public SSAS(string constr, string RBDconstr, string RDBname)
+       public SSAS(string constr, string RDBconstr, string RDBname)
         {
             MessageList = new List<string>();
             serverSSAS = ServerConnect(constr);
-            rdbConStr = RBDconstr;
+            rdbConStr = RDBconstr;
             rdbName = RDBname;
         }
 
@@ -52,12 +52,12 @@ namespace CPsrvSetup
             }
             catch (AmoException ex)
             {
-                System.Windows.Forms.MessageBox.Show(MsgStrings.AS_con_AMOerror + ex.ToString(), MsgStrings.AS_msgHeader);
+                MessageBox.Show(MsgStrings.AS_con_AMOerror + ex.ToString(), MsgStrings.AS_msgHeader);
                 srv = null;
             }
             catch (Exception ex)
             {
-               System.Windows.Forms. MessageBox.Show(MsgStrings.AS_con_GeneralError + ex.ToString(), MsgStrings.AS_msgHeader);
+                MessageBox.Show(MsgStrings.AS_con_GeneralError + ex.ToString(), MsgStrings.AS_msgHeader);
                 srv = null;
             }
             return srv;
@@ -97,19 +97,19 @@ namespace CPsrvSetup
                                 break;
                             }
                         }
-                        Microsoft.AnalysisServices.XmlaResultCollection result = serverSSAS.Execute(script);
+                        XmlaResultCollection result = serverSSAS.Execute(script);
                         // Success needs a non-null result with no errors. Any error messages are
                         // added to MessageList one by one.
-                        if (result is object && !result.ContainsErrors)
+                        if (result != null && !result.ContainsErrors)
                         {
                             res = true;
                         }
                         else
                         {
                             MessageList.Add(MsgStrings.AS_dbcreateError_DetailedResponse);
-                            foreach (Microsoft.AnalysisServices.XmlaResult r in result)
+                            foreach (XmlaResult r in result)
                             {
-                                foreach (Microsoft.AnalysisServices.XmlaMessage m in r.Messages)
+                                foreach (XmlaMessage m in r.Messages)
                                 {
                                     MessageList.Add(m.Description);
                                 }
@@ -123,7 +123,7 @@ namespace CPsrvSetup
                 }
                 catch (OperationException ex)
                 {
-                    System.Windows.Forms.MessageBox.Show(MsgStrings.AS_dbcreateError_Operational + ex.ToString(), MsgStrings.AS_msgHeader);
+                    MessageBox.Show(MsgStrings.AS_dbcreateError_Operational + ex.ToString(), MsgStrings.AS_msgHeader);
                     MessageList.Add(MsgStrings.AS_dbcreateError_Operational + ex.ToString() + "\r\n");
                 }
                 catch (ResponseFormatException ex)
@@ -191,16 +191,16 @@ namespace CPsrvSetup
         /// </summary>
         public void SaveRolesAndUsers(string ASdbName)
         {
-            if (serverSSAS is object)
+            if (serverSSAS != null)
             {
                 foreach (Database adb in serverSSAS.Databases)
                 {
                     if (adb.Name.ToLower() == ASdbName.ToLower())
                     {
                         perm = adb.DatabasePermissions;
-                        if (users == null)
+                        if (roles == null)
                         {
-                            users = new List<Role>();
+                            roles = new List<Role>();
                         }
                         if (permList == null)
                         {
@@ -216,7 +216,7 @@ namespace CPsrvSetup
                         }
                         foreach (Role r in adb.Roles)
                         {
-                            users.Add(r);
+                            roles.Add(r);
                             DatabasePermission dp = null;
                             try
                             {
@@ -249,7 +249,7 @@ namespace CPsrvSetup
             bool res = true;
             try
             {
-                if (users != null && !string.IsNullOrEmpty(ASdbName))
+                if (roles != null && !string.IsNullOrEmpty(ASdbName))
                 {
                     Database db = null;
                     // Refresh is needed so that a database created after connecting shows up in
@@ -263,31 +263,31 @@ namespace CPsrvSetup
                             break;
                         }
                     }
-                    if (db is object)
+                    if (db != null)
                     {
-                        foreach (Role u in users)
+                        foreach (Role role in roles)
                         {
                             try
                             {
                                 // The original ID is reused so the saved permission, which refers to
                                 // the role by ID, matches the new role.
-                                Role newUser = db.Roles.Add(u.Name, u.ID);
-                                foreach (RoleMember m in rolesMemb[u])
+                                Role newRole = db.Roles.Add(role.Name, role.ID);
+                                foreach (RoleMember m in rolesMemb[role])
                                 {
-                                    newUser.Members.Add(m);
+                                    newRole.Members.Add(m);
                                 }
                                 // The role is sent to the server before its permission, so the
                                 // permission refers to a role that already exists there.
-                                newUser.Update();
-                                if (rolesPerm[u] is object)
+                                newRole.Update();
+                                if (rolesPerm[role] != null)
                                 {
-                                    int p = db.DatabasePermissions.Add(rolesPerm[u]);
+                                    int p = db.DatabasePermissions.Add(rolesPerm[role]);
                                     db.DatabasePermissions[p].Update();
                                 }
                             }
                             catch (Exception ex)
                             {
-                                MessageList.Add($"Failed to restore role {u.Name}: {ex.Message}");
+                                MessageList.Add($"Failed to restore role {role.Name}: {ex.Message}");
                                 res = false;
                             }
                         }
@@ -305,7 +305,7 @@ namespace CPsrvSetup
         public string GetASserviceAccount(string ASserver)
         {
             string result = string.Empty;
-            if (serverSSAS is object)
+            if (serverSSAS != null)
             {
                 // "host\INST" gives the service "MSOLAP$INST". A name without a backslash uses the
                 // default-instance service.
@@ -325,7 +325,7 @@ namespace CPsrvSetup
                     {
                         // Takes the first match. The result stays empty when no such service
                         // exists or the server is not connected.
-                        result = ((ManagementObject)service)["startname"].ToString();
+                        result = service["startname"].ToString();
                         break;
                     }
                 }
