@@ -43,10 +43,10 @@ namespace CPsrvSetup
             DacServices ds = new DacServices(connectionString);
             // DacFx progress and warnings are collected in order alongside this class's own
             // messages, so the list reads as one log of the run.
-            ds.Message += new EventHandler<DacMessageEventArgs>((object s, DacMessageEventArgs e) =>
+            ds.Message += (s, e) =>
             {
                 MessageList.Add(e.Message.Message);
-            });
+            };
 
             try
             {
