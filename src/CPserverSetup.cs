@@ -204,8 +204,7 @@ namespace CPsrvSetup
         private void CPserverSetup_Load(object sender, EventArgs e)
         {
             
-            string productVersion = Application.ProductVersion;
-            this.Text =  $"{this.Text}, Version: {productVersion}";
+            this.Text = $"{this.Text}, Version: {Application.ProductVersion}";
         }
     }
 }
